@@ -233,7 +233,7 @@ public class Scene_Battlefield : MonoBehaviour
         if (Physics.Raycast(ray, out hit))
         {
             Transform T_Chara = hit.collider.transform;
-            if (T_Chara.GetComponent<CharacterInstance>() != null && T_Chara.GetComponent<CharacterInstance>().Me.Chara_Type == Chara_Type.Monster)
+            if (T_Chara.GetComponent<CharacterInstance>() != null && T_Chara.GetComponent<CharacterInstance>().Me.Chara_Type == Chara_Type.Monsters)
             {
                 SelectMonster(T_Chara);
                 return;

@@ -156,11 +156,11 @@ namespace GameData
                 {
                     return true;
                 }
-                else if(card.Card_Class == Clique_Class.Universal && Random.Range(0,100) > 50) {
+                else if(card.Card_Class == Clique_Class.通用 && Random.Range(0,100) > 50) {
                     return true;
                 }
             }
-            if(card.Card_Color == Clique_Color.Grey && card.Card_Class == Clique_Class.Universal && Random.Range(0, 100) > 30)
+            if(card.Card_Color == Clique_Color.Grey && card.Card_Class == Clique_Class.通用 && Random.Range(0, 100) > 30)
             {
                 return true;
             }

@@ -662,11 +662,11 @@ public class CardScript : MonoBehaviour {
         int num = card.bUpdated ? 2 : 1;
         List<Transform> ListTT = BattleRules.GetAllTarget(T_Self, TargetType.enemy, -1);
         foreach (Transform T in ListTT) {
-            if (T.GetComponent<CharacterInstance>().Me.Chara_Type != Chara_Type.Monster) {
+            if (T.GetComponent<CharacterInstance>().Me.Chara_Type != Chara_Type.Monsters) {
                 break;
             }
             Monster monster = (Monster)(T.GetComponent<CharacterInstance>().Me);
-            if (monster.NextSkill != null && monster.NextSkill.actionType == Monster.SkillType.Attack) {
+            if (monster.NextSkill != null && monster.NextSkill.actionType == Skill.ActionType.Damage) {
                 BattleRules.DealBuff(T_Self, T, 18, num);
             }
         }
@@ -881,7 +881,7 @@ public class CardScript : MonoBehaviour {
         BattleRules.DealDamage(T_Self, T_Target, AttributeType.Strength, num, true);
         Monster target = (Monster)(T_Target.GetComponent<CharacterInstance>().Me);
         Character self = T_Self.GetComponent<CharacterInstance>().Me;
-        if (target.NextSkill != null && target.NextSkill.actionType == Monster.SkillType.Attack) {
+        if (target.NextSkill != null && target.NextSkill.actionType == Skill.ActionType.Damage) {
             int dis = Int32.MaxValue;
             foreach (Transform T in BattleManager.INSTANCE.T_CharaList) {
                 Character that = T.GetComponent<CharacterInstance>().Me;

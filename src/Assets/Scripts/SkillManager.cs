@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GameData;
-using UnityEngine.Rendering;
 
 namespace GameData
 {

@@ -177,7 +177,7 @@ public class BattleRules : MonoBehaviour {
 
     public static bool BeTargeted(Transform T_self, Transform T_Target) {
         Character C_Being = T_self.GetComponent<CharacterInstance>().Me;
-        if (T_Target.GetComponent<CharacterInstance>().Me.Chara_Type != Character.CharaType.Monster)
+        if (T_Target.GetComponent<CharacterInstance>().Me.Chara_Type != Chara_Type.Monsters)
             return false;
         Monster monster = (Monster)T_Target.GetComponent<CharacterInstance>().Me;
         Skill targetSkill = monster.NextSkill;
@@ -368,7 +368,7 @@ public class BattleRules : MonoBehaviour {
 
     static public void GetCards(Transform T_self, int CardID, bool updated = false) {
         Transform Hand = T_self.Find("/Canvas/HandPanel");
-        Card newCard = BattleManager.INSTANCE.AllCards.GetCard(CardID, updated);
+        Card newCard = StaticData.GetCard(BattleManager.INSTANCE.AllCards, CardID, updated);
         if (newCard != null) {
             Card C_New = new Card(newCard);
             CreateCardInstance(C_New, Hand);
@@ -448,7 +448,7 @@ public class BattleRules : MonoBehaviour {
                 character_target.B_Range += Num;
                 break;
         }
-        Card originCard = BattleManager.INSTANCE.AllCards.GetCard(CardID);
+        Card originCard = StaticData.GetCard(BattleManager.INSTANCE.AllCards, CardID);
         Card buffCard = new Card(originCard);
         Buff buff = character_target.GetBuff(CardID);
         if (buff != null) {
@@ -493,7 +493,7 @@ public class BattleRules : MonoBehaviour {
         CharacterInstance ci_Target = T_Target.GetComponent<CharacterInstance>();
         Character character_target = T_Target.GetComponent<CharacterInstance>().Me;
 
-        Card originCard = BattleManager.INSTANCE.AllCards.GetCard(BuffID);
+        Card originCard = StaticData.GetCard(BattleManager.INSTANCE.AllCards, BuffID);
         Buff buff = character_target.GetBuff(BuffID);
         if (buff != null) {
             buff.stack += Stack;
@@ -527,7 +527,7 @@ public class BattleRules : MonoBehaviour {
                 case 32:  //嘲讽
                     foreach (var T_eachChara in BattleManager.INSTANCE.T_CharaList) {
                         Character C_eachChara = T_eachChara.GetComponent<CharacterInstance>().Me;
-                        if (C_eachChara.Chara_Camp != character_target.Chara_Camp && C_eachChara.Chara_Type == Character.CharaType.Monster) {
+                        if (C_eachChara.Chara_Camp != character_target.Chara_Camp && C_eachChara.Chara_Type == Chara_Type.Monsters) {
                             Monster m_eachChara = (Monster)C_eachChara;
                             if (m_eachChara.NextSkill != null)
                                 if (m_eachChara.NextSkill.targetType == TargetType.enemy || m_eachChara.NextSkill.targetType == TargetType.characters)
@@ -597,7 +597,7 @@ public class BattleRules : MonoBehaviour {
     }
 
     static public void CardChangeTo(Card card, int cardID) {
-        Card newCard = new Card(BattleManager.INSTANCE.AllCards.GetCard(cardID, card.bUpdated));
+        Card newCard = new Card(StaticData.GetCard(BattleManager.INSTANCE.AllCards, cardID, card.bUpdated));
         if (card.bExile) {
             CardManager.INSTANCE.ExilePile.Remove(card);
             CardManager.INSTANCE.ExilePile.Add(newCard);

@@ -35,7 +35,7 @@ namespace GameData
             ShowCharacterModel();
             StartCoroutine(SetCharacterData());
             StartCoroutine(ShowCharacatorUI());
-            if (Me.Chara_Type == Chara_Type.Monster)
+            if (Me.Chara_Type == Chara_Type.Monsters)
             {
                 monsterData = (Monster)Me;
             }
@@ -91,7 +91,7 @@ namespace GameData
         IEnumerator SetCharacterData()
         {
             yield return 0;
-            if (Me.Chara_Type == Chara_Type.Monster)
+            if (Me.Chara_Type == Chara_Type.Monsters)
             {
                 Me.Speed += Random.Range(-Me.Speed / 10, Me.Speed / 10);
                 Me.Health += Random.Range(-Me.Health / 10, Me.Health / 10);
@@ -697,7 +697,7 @@ namespace GameData
                 StartCoroutine(SetModelShake(-1));//位移
                 int num = SkillNum;//数值
                 int colortype;
-                if (Me.Chara_Camp == Chara_Camp.Heros)
+                if (Me.Chara_Camp == Chara_Camp.Us)
                 {
                     colortype = 1;
                 }

@@ -26,7 +26,7 @@ namespace GameData
         public CardType Card_Type;
         public enum CardType
         {
-            攻, 防, 技, 装, 身, 精, 无
+            攻, 防, 技, 装, 身, 精, 无, 惯
         }
         public Clique_Color Card_Color;
         public Clique_Class Card_Class;

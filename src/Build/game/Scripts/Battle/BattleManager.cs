@@ -485,7 +485,7 @@ public class BattleManager : MonoBehaviour
 
                     case 14:    // 更倾向间接伤害，近战攻击率降低。
 
-                        if (Enemy.NextSkill.actionType == Skill.ActionType.CommonAttack)
+                        if (Enemy.NextSkill.actionType == Skill.ActionType.Damage)
                         {
                             mark = true;
                         }
