@@ -156,9 +156,9 @@ namespace Player
             var canvas = Canvas();
             var hand = UI("HandPanel", canvas, 0, -420, typeof(HandLayoutManager));
             ((RectTransform)hand.transform).sizeDelta = new Vector2(1000, 250);
-            Label("Text", Btn("DrawPile", canvas, "抽牌堆", -850, -450).transform, "0", 0, 40);
-            Label("Text", Btn("DiscardPile", canvas, "弃牌堆", 850, -450).transform, "0", 0, 40);
-            Label("Text", Btn("ExilePile", canvas, "消耗牌堆", 850, -350).transform, "0", 0, 40);
+            Btn("DrawPile", canvas, "0", -850, -450);
+            Btn("DiscardPile", canvas, "0", 850, -450);
+            Btn("ExilePile", canvas, "0", 850, -350);
             Btn("Button_Move", canvas, "移动", 650, -300);
             Btn("Button_EndAction", canvas, "结束行动", 800, -250);
             Btn("Setting", canvas, "设置", 880, 480);

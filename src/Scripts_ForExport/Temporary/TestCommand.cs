@@ -25,7 +25,7 @@ public class TestCommand : MonoBehaviour {
             
         }
 
-        if (command.StartsWith("card") || command.StartsWith("Card"))
+        else if (command.StartsWith("card") || command.StartsWith("Card"))
         {
             command = command.Substring(4);
             Debug.Log(command);

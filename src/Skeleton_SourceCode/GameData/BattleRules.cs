@@ -726,6 +726,15 @@ public class BattleRules : MonoBehaviour {
     }
 
     public static void Summon(Transform T_self, Transform T_Location, int SummonID) {
+        HexGrid hexGrid = HexManager.INSTANCE.Find(T_Location.GetComponent<CharacterInstance>().Me.B_location);
+        for (int i = 1; i <= 6; i++) {
+            HexGrid neighbor = hexGrid.GetNeighbor(i);
+            if (neighbor != null && neighbor.T_Character == null) {
+                Monster monster = new Monster(StaticData.GetMonster(StaticData.GetMonsterList(), SummonID));
+                CreateMonsterInstance(monster, T_self.Find("/CharacterList"), neighbor);
+                return;
+            }
+        }
     }
 
     #endregion

@@ -588,7 +588,7 @@ namespace GameData
 
         public void OnClick_Character()
         {
-            if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Battlefield")
+            if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "HexBattle")
             {
                 return;
             }

@@ -137,7 +137,6 @@ public class CardManager : MonoBehaviour
     public void ExileACard(Transform TCard)
     {
         StartCoroutine(StartExileACard(TCard));
-        BattleRules.OnCardExiled(TCard);
     }
     private IEnumerator StartExileACard(Transform TCard)
     {
