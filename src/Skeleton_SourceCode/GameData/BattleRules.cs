@@ -277,8 +277,9 @@ public class BattleRules : MonoBehaviour {
     public static void LoseBlood(Transform T_self, Transform T_Target, int Damage) {
         Character character_target = T_Target.GetComponent<CharacterInstance>().Me;
         CharacterInstance ci_Target = T_Target.GetComponent<CharacterInstance>();
-        character_target.B_ExtraHP = Mathf.Max(character_target.B_ExtraHP - Damage, 0);  //护盾消耗
+        int tempDamage = Damage;
         Damage = Mathf.Max(Damage - character_target.B_ExtraHP, 0);
+        character_target.B_ExtraHP = Mathf.Max(character_target.B_ExtraHP - tempDamage, 0);  //护盾消耗
         ci_Target.SetExtraHPUI();
         character_target.B_CurrentHP = Mathf.Max(character_target.B_CurrentHP - Damage, 0);  //受到伤害
         ci_Target.SetHealthBarUI();
@@ -422,6 +423,7 @@ public class BattleRules : MonoBehaviour {
         if (Num == 0) {
             return;
         }
+        int AddedNum = Num;
         switch (attributeType) {
             case AttributeType.Strength:
                 CardID = 100;
@@ -453,11 +455,11 @@ public class BattleRules : MonoBehaviour {
         Buff buff = character_target.GetBuff(CardID);
         if (buff != null) {
             string IntroText = buff.BuffCard.CardIntro;
-            MatchCollection matches = Regex.Matches(IntroText, @"\d+");
+            MatchCollection matches = Regex.Matches(IntroText, @"-?\d+");
             int tempNum = int.Parse(matches[0].Groups[0].Value);
             Num += tempNum;
             if (Num < 0) {
-                buffCard.Card_Color = Clique_Color.Black;
+                buff.BuffCard.Card_Color = Clique_Color.Black;
             }
             buff.BuffCard.CardIntro = buff.BuffCard.CardIntro.Replace(matches[0].Groups[0].Value, Num.ToString());
         } else {
@@ -477,7 +479,7 @@ public class BattleRules : MonoBehaviour {
         }
         ci_Target.SetBuffUI();
         if (character_target.PassiveSkillID == 6 && attributeType == AttributeType.Faith) {
-            character_target.customValues.Add("PassiveSkill_6_Count", Num);
+            character_target.customValues.Add("PassiveSkill_6_Count", AddedNum);
             var c = character_target.customValues.GetCustomValue("PassiveSkill_6_Count");
             if (c.Value >= 3) {
                 character_target.customValues.Add("PassiveSkill_6", c.Value / 3);
