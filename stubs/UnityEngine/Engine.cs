@@ -194,11 +194,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopAll(MonoBehaviour owner)
-        {
-            foreach (var c in Engine.Coroutines.Where(c => c.owner == (object)owner)) c.done = true;
-        }
-
         internal void Step()
         {
             if (done) return;
@@ -240,7 +235,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.Error.WriteLine(message);
     }
 }

@@ -151,7 +151,5 @@ namespace UnityEngine
             var m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public void StopAllCoroutines() => Coroutine.StopAll(this);
     }
 }

@@ -89,14 +89,12 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
-        public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint(p);
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint(p);
 
         // Space.Self: along the object's own axes
         public void Translate(Vector3 v) => localPos += Vector3.From(N.Vector3.Transform(v.N, localRot.q));
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(float x, float y, float z) => localRotation = localRot * Quaternion.Euler(x, y, z);
-        public void Rotate(Vector3 e) => Rotate(e.x, e.y, e.z);
 
         // an object's Transform turns into a RectTransform when a UI component is added to it
         internal void MakeRect()

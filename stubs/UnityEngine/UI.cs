@@ -68,7 +68,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         // leaves the persistent calls, as Unity does
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
@@ -83,7 +82,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {

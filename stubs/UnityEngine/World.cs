@@ -142,7 +142,6 @@ namespace UnityEngine
         internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
         public void SetFloat(string name, float value) => floats[name] = value;
     }
 
