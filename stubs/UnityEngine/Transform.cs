@@ -49,7 +49,7 @@ namespace UnityEngine
         public Transform Find(string path)
         {
             IEnumerable<Transform> level = children;
-            if (path.StartsWith("/")) { level = Engine.Roots.Where(g => !g.destroyed).Select(g => g.tf).ToList(); path = path.Substring(1); }
+            if (path.StartsWith("/")) { level = Engine.SceneRoots.Select(g => g.tf); path = path.Substring(1); }
             Transform found = null;
             foreach (var part in path.Split('/'))
             {
