@@ -43,6 +43,8 @@ namespace Player
             if (line.Length == 0 || line.StartsWith("#")) return "";
             string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             string output = "";
+            // input reaches a scene after its due Starts, as in Unity's frame
+            if (w[0] != "seed" && w[0] != "wait" && w[0] != "show") Engine.StartDue();
             switch (w[0])
             {
                 case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); return "";

@@ -72,13 +72,7 @@ namespace UnityEngine
         {
             FrameCount++;
             Time.time += Time.deltaTime;
-            // Start, once, before the first Update, in creation order
-            for (int i = 0; i < Live.Count; i++)
-                if (Live[i] is MonoBehaviour b && !b.started && !b.destroyed && b.enabled && b.gameObject.activeInHierarchy)
-                {
-                    b.started = true;
-                    Send(b, "Start");
-                }
+            StartDue();
             MouseEvents();
             foreach (var b in Live.OfType<MonoBehaviour>().ToList())
                 if (b.started && !b.destroyed && b.enabled && b.gameObject.activeInHierarchy) Send(b, "Update");
@@ -86,6 +80,17 @@ namespace UnityEngine
             Coroutines.RemoveAll(c => c.done);
             EndOfFrame();
             Input.EndFrame();
+        }
+
+        // Start, once, before the first Update or input, in creation order
+        public static void StartDue()
+        {
+            for (int i = 0; i < Live.Count; i++)
+                if (Live[i] is MonoBehaviour b && !b.started && !b.destroyed && b.enabled && b.gameObject.activeInHierarchy)
+                {
+                    b.started = true;
+                    Send(b, "Start");
+                }
         }
 
         static void MouseEvents()
