@@ -290,6 +290,18 @@ public class RuleTests
         Assert.Equal("阿尔文", Target(1, g1).Name);
     }
 
+    // speed order on level 1: 夜刃 14, 塞拉 10, 阿尔文 8, then the 哥布林
+    [Fact]
+    public void WhenOneBeforeTheActingCharacterDiesTheNextStillActs()
+    {
+        var host = Battle();
+        Assert.Equal("塞拉", global::Battle.EndTurns(host, 1));
+        BattleRules.DealDamageInNumber(H("塞拉"), H("夜刃"), 999, true);   // 夜刃 falls on 塞拉's turn
+        host.Run("wait 1");
+        Assert.Equal("阿尔文", global::Battle.EndTurns(host, 1));
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
     [Fact]
     public void HexGridNeighboursDirectionsDistancesAndRelativeGrids()
     {

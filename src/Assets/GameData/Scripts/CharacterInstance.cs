@@ -428,6 +428,7 @@ namespace GameData
                 IntentionIcon2.transform.localEulerAngles = new Vector3(0, 0, 0);
 
                 int num = Skill.Num + BattleRules.GetNumber(this.Me, Skill.Attribute, Skill.PercentageNum);
+                IntentionText.text = "";
                 if (num != 0)
                 {
                     IntentionText.text = Mathf.Abs(num).ToString();
@@ -674,7 +675,6 @@ namespace GameData
                 CharacterModel.transform.localEulerAngles += new Vector3(0, 0, 180);
                 bDead = true;
                 yield return new WaitForSeconds(0.5f);
-                BattleManager.INSTANCE.T_CharaList.Remove(transform);
                 Debug.Log(Me.Name + "进入重伤状态");
             }
             else

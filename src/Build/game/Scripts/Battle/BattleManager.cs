@@ -334,6 +334,8 @@ public class BattleManager : MonoBehaviour
 
 
         // 将角色从t_CharaList移除
+        int nDeadIndex = T_CharaList.IndexOf(T_Chara);
+        if (nDeadIndex >= 0 && nDeadIndex < nActionCharaIndex) nActionCharaIndex--;
         T_CharaList.Remove(T_Chara);
 
         // 仅存角色重新安排AT条顺序
