@@ -20,6 +20,9 @@ public class UI_RewardPanel : MonoBehaviour
 
     int Improve_Attribute = 5;
 
+    //各属性已加的次数，只能减去加上的
+    Dictionary<string, int> Improved_Times = new Dictionary<string, int>();
+
     void Start()
     {
         hero = Scene_Prepare.INSTANCE.Player.Team[HeroIndex];
@@ -224,10 +227,13 @@ public class UI_RewardPanel : MonoBehaviour
         string attributeName = Parent.name;
         int addOrMinus = Add == true ? 1 : -1;
         Text attributeText = Parent.Find("Number").GetComponentInChildren<Text>();
+        Improved_Times.TryGetValue(attributeName, out int times);
+        if (!Add && times == 0) return;
 
 
         if (attributeName == "Range" || attributeName == "Draws" || attributeName == "Energy")
         {
+            if (Add && Improve_Attribute < 5) return;
             Improve_Attribute = Improve_Attribute - 5 * addOrMinus;
             int number = (int)hero.GetType().GetField(attributeName).GetValue(hero) + addOrMinus;
             hero.GetType().GetField(attributeName).SetValue(hero, number);
@@ -244,6 +250,7 @@ public class UI_RewardPanel : MonoBehaviour
             Improve_Attribute = Improve_Attribute - addOrMinus;
             hero.Health += 3 * addOrMinus;
         }
+        Improved_Times[attributeName] = times + addOrMinus;
 
         attributeText.text = ((int)hero.GetType().GetField(attributeName).GetValue(hero)).ToString();
         transform.Find("ClickBoxPanel/Text_Borad/LeftNumber/image").GetComponentInChildren<Text>().text = Improve_Attribute.ToString();

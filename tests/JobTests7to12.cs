@@ -198,7 +198,12 @@ public class JobTests7to12
 
         Assert.Equal("昨夜的休整中，夜刃选择了：", Game.Text(panel + "/Panel_Title"));
         host.Run("click " + rewards + "提升");                             // 5 points
-        for (int i = 0; i < 5; i++) host.Run("click " + panel + "/ClickBoxPanel/Text_Borad/Strength/Add");
+        const string board = panel + "/ClickBoxPanel/Text_Borad/";
+        host.Run("click " + board + "Strength/Add");
+        host.Run("click " + board + "Speed/Minus");                       // never raised: stays
+        host.Run("click " + board + "Range/Add");                         // costs 5 of the 4 left: refused
+        Assert.Equal(("14", "1", "4"), (Game.Text(board + "Speed/Number"), Game.Text(board + "Range/Number"), Game.Text(board + "LeftNumber/image/Text")));
+        for (int i = 0; i < 4; i++) host.Run("click " + board + "Strength/Add");
         Assert.Equal("0", Game.Text(panel + "/ClickBoxPanel/Text_Borad/LeftNumber/image/Text"));
         host.Run("click " + panel + "/ClickBoxPanel/Button_ConFirm");
         Assert.Equal(17, Save().Hero(3).Strength);

@@ -362,6 +362,11 @@ public class RuleTests
         Assert.Equal(new[] { 1, 2, 3, 4, 5 }, loaded.Team[0].RewardList.Select(c => c.CardID));
         Assert.Equal(60, loaded.Team[0].B_CurrentHP);
 
+        var alvin = StaticData.GetHero(StaticData.GetHeroList(), 1);   // each copy has its own 5 rewards
+        new Hero(alvin);
+        Assert.Equal(5, new Hero(alvin).RewardList.Count);
+        Assert.Empty(alvin.RewardList);
+
         for (int seed = 1; seed <= 20; seed++)
         {
             UnityEngine.Random.InitState(seed);
@@ -377,6 +382,9 @@ public class RuleTests
                 }
             }
         }
+        loaded.Team[0].Chara_Color = Clique_Color.Green;   // no card of its colour: only the one grey common is left to find
+        loaded.SetRewardCard();
+        Assert.True(loaded.Team[0].Reward_FindCards.Count <= 1);
     }
 
     [Fact]

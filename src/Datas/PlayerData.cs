@@ -126,13 +126,16 @@ namespace GameData
                 }
                 for(int i = 1; i <= NumberOfCards; i++)
                 {
-                    int radm = Random.Range(0, w_Common + w_Rare + w_Epic);
-                    if(radm - w_Common < 0)
+                    //抽空的稀有度不再被抽中
+                    int w_CommonLeft = Cards_Common.Count > 0 ? w_Common : 0, w_RareLeft = Cards_Rare.Count > 0 ? w_Rare : 0, w_EpicLeft = Cards_Epic.Count > 0 ? w_Epic : 0;
+                    if (w_CommonLeft + w_RareLeft + w_EpicLeft == 0) break;
+                    int radm = Random.Range(0, w_CommonLeft + w_RareLeft + w_EpicLeft);
+                    if(radm - w_CommonLeft < 0)
                     {
                         int index = Random.Range(0, Cards_Common.Count);
                         h.Reward_FindCards.Add(Cards_Common[index].CardID);
                         Cards_Common.RemoveAt(index);
-                    }else if(radm - w_Common - w_Rare < 0)
+                    }else if(radm - w_CommonLeft - w_RareLeft < 0)
                     {
                         int index = Random.Range(0, Cards_Rare.Count);
                         h.Reward_FindCards.Add(Cards_Rare[index].CardID);

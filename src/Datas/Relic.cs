@@ -1,4 +1,4 @@
 public class Relic
 {
-   
+    public int ID;
 }

@@ -10,7 +10,7 @@ using UnityEngine;
         {
             foreach(Relic r in RList)
             {
-                return r;
+                if (r.ID == ID) return r;
             }
             throw new System.Exception("找不到该ID的遗器："+ ID);
         }

@@ -53,7 +53,7 @@ namespace GameData
             Chara_Camp = Chara_Camp.Us;
             Chara_Type = Chara_Type.Heros;
             B_CurrentHP = A.Health;
-
+            RewardList = new List<Card>();
 
             for (int i = 1; i <= 5; i++)
             {

@@ -24,7 +24,8 @@ public class StartMenu : MonoBehaviour {
         {
             string text = "重新开始游戏会覆盖上一轮游戏的进度，是否要重新开始？";
             Create_UI_Notification(text, 2);
-            Action += StartNewGame;
+            Action = StartNewGame;
+            StartMenuManager.RemoveAllListeners();
             StartMenuManager.AddListener(Action);
         }
         else

@@ -42,6 +42,7 @@ public class TestCommand : MonoBehaviour {
             string[] strArrays = command.Split(' ');
             Debug.Log(this.GetType());
             System.Reflection.MethodInfo method = this.GetType().GetMethod(strArrays[0]);
+            if (method == null || strArrays.Length < 2) return;
             int param1 = int.Parse(strArrays[1]);
             Debug.Log(strArrays[0]);
             Debug.Log(method);

@@ -71,6 +71,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
                     {
                         unSelectTransform.name = "Character_" + nCharID.ToString();
                         unSelectTransform.Find("Image_Inset").GetComponent<Image>().sprite = ButtonTransform.Find("Image_Inset").GetComponent<Image>().sprite;
+                        unSelectTransform.Find("Image_Inset").GetComponent<Image>().color = ButtonTransform.Find("Image_Inset").GetComponent<Image>().color;
                         unSelectTransform.Find("Image_Frame").GetComponent<Image>().color = ButtonTransform.Find("Image_Frame").GetComponent<Image>().color;
                         unSelectTransform.GetComponentInChildren<Button>().onClick.AddListener(() => OnChickButton_UnSelected(unSelectTransform));
                         break;
