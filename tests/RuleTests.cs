@@ -303,6 +303,47 @@ public class RuleTests
     }
 
     [Fact]
+    public void MonstersCastSkillsThatLockNoTargetAndStayWhenNoHexIsFree()
+    {
+        var host = global::Battle.Start(1, s => s.Deck());   // no cards, so no discards
+        global::Battle.HeroTurn(host);
+        Transform g1 = At(4, 2), g2 = At(4, 4);
+        var armor = SkillManager.GetSkill(8);   // armor on itself, 6 + 50% of its 8 体质, locked on no character
+        armor.Caster = Me(g1);
+        armor.GetTarget();
+        armor.bLockCharacter = false;
+        ((Monster)Me(g1)).ThisTurnAction = new List<Skill> { armor };
+        Me(g2).B_Move = 0;   // every hero out of its reach and no hex to move to
+        Assert.Equal("夜刃", global::Battle.EndTurns(host, 3));
+        Assert.Equal(10, Me(g1).B_Armor);
+        Assert.Same(g2, At(4, 4));
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    // 定向闪现 (21102): when 夜刃's action ends, behind the enemy with the least HP in his range
+    [Fact]
+    public void DirectedFlashWaitsForAnEnemyInRangeAndLandsBesideOneAtTheEdge()
+    {
+        var host = global::Battle.Start(1, s => { s.Deck(21102); s.Hero(3).Range = 9; });
+        global::Battle.HeroTurn(host);
+        global::Battle.Play(host, "定向闪现", global::Battle.At(Host.ScreenPoint(At(4, 2).gameObject)));
+        Character y = Me(H("夜刃"));
+        y.B_Range = 1;   // no enemy within reach when the action ends: the card waits
+        Assert.Equal("塞拉", global::Battle.EndTurns(host, 1));
+        Assert.Contains(y.B_TiggerCards, c => c.CardID == 21102);
+
+        Assert.Equal("夜刃", global::Battle.EndTurns(host, 2));
+        y.B_Range = 9;
+        var weakest = BattleManager.INSTANCE.T_CharaList.Where(t => Me(t) is Monster).OrderBy(t => Me(t).B_CurrentHP).First();
+        HexManager.INSTANCE.Find(6, 2).SetCharacterInstance(weakest);   // on the right edge: no hex beyond it
+        host.Run("click Canvas/Button_EndAction");
+        host.Run("wait 1");
+        Assert.DoesNotContain(y.B_TiggerCards, c => c.CardID == 21102);
+        Assert.Equal(1, HexManager.INSTANCE.Find(6, 2).GetDistance(y.B_location));
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
     public void HexGridNeighboursDirectionsDistancesAndRelativeGrids()
     {
         Battle();
@@ -331,9 +372,9 @@ public class RuleTests
         Assert.Equal(6, hm.Find(0, 0).GetDistance(hm.Find(3, 3)));
         Assert.Equal(5, hm.Find(0, 0).GetDistance(hm.Find(-1, 5)));
 
-        var off = new Location(1, 1);   // a skill's TargetLocation, turned by the caster's facing
+        var off = new Location(1, 1);   // a skill's TargetLocation, turned by the caster's facing: 60° a step
         string World(Direction d) => Loc(h.GetWorldHexGrid(d, off));
-        Assert.Equal(new[] { "3,4", "1,5", "4,2", "3,1", "0,4", "1,2" },
+        Assert.Equal(new[] { "3,4", "1,5", "4,2", "0,4", "3,1", "1,2" },
             new[] { Direction.Right, Direction.RightUp, Direction.RightDown, Direction.LeftUp, Direction.LeftDown, Direction.Left }.Select(World));
         Assert.Equal("1,1", World(Direction.Self));
         Assert.Null(hm.Find(0, 0).GetWorldHexGrid(Direction.Left, off));

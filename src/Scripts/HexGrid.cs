@@ -211,11 +211,11 @@ namespace GameData
                 case Direction.Left:
                     return HexManager.INSTANCE.Find(location + new Location(-TargetLocation.x, -TargetLocation.y));
                 case Direction.LeftDown:
-                    return HexManager.INSTANCE.Find(location + new Location(-TargetLocation.y - TargetLocation.x, TargetLocation.x));
+                    return HexManager.INSTANCE.Find(location + new Location(TargetLocation.y, -TargetLocation.y - TargetLocation.x));
                 case Direction.RightUp:
                     return HexManager.INSTANCE.Find(location + new Location(-TargetLocation.y, TargetLocation.x + TargetLocation.y));
                 case Direction.LeftUp:
-                    return HexManager.INSTANCE.Find(location + new Location(TargetLocation.y, -TargetLocation.y - TargetLocation.x));
+                    return HexManager.INSTANCE.Find(location + new Location(-TargetLocation.y - TargetLocation.x, TargetLocation.x));
                 case Direction.RightDown:
                     return HexManager.INSTANCE.Find(location + new Location(TargetLocation.x + TargetLocation.y, -TargetLocation.x));
                 case Direction.Self:
@@ -229,12 +229,13 @@ namespace GameData
         public int GetDistance(Location TargetLocation)
         {
             if (TargetLocation == this.location) return 0;
-            return Mathf.CeilToInt(Vector3.Distance(HexManager.INSTANCE.Find(TargetLocation).transform.localPosition, transform.localPosition) / (HexManager.INSTANCE.InnerRadius * 2 + 0.01f));
+            Location offset = TargetLocation - location;
+            return (Mathf.Abs(offset.x) + Mathf.Abs(offset.y) + Mathf.Abs(offset.x + offset.y)) / 2;
         }
         public int GetDistance(HexGrid TargetGrid)
         {
             if (TargetGrid.location == this.location) return 0;
-            return Mathf.CeilToInt(Vector3.Distance(TargetGrid.transform.localPosition, transform.localPosition) / (HexManager.INSTANCE.InnerRadius * 2 + 0.01f));
+            return GetDistance(TargetGrid.location);
         }
 
         //判断方向

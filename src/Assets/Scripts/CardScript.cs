@@ -773,9 +773,11 @@ public class CardScript : MonoBehaviour {
     }
 
     public void Card_21102(Card card, Transform T_Self, Transform T_Target) {
-        Card card1 = new Card(card);
-        card1.bTrigger = true;
-        T_Self.GetComponent<CharacterInstance>().Me.B_TiggerCards.Add(card1);
+        if (!card.bTrigger) {
+            Card card1 = new Card(card);
+            card1.bTrigger = true;
+            T_Self.GetComponent<CharacterInstance>().Me.B_TiggerCards.Add(card1);
+        }
     }
 
     public void Card_21103(Card card, Transform T_Self, Transform T_Target) {

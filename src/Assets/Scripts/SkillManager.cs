@@ -117,8 +117,13 @@ namespace GameData
                                 break;
                             }
                         }
-                        yield return StartCoroutine(IE_CastSkill(T_Caster, skill));
+                        if (skill.Caster.GetDistance(skill.Target) <= skill.Caster.B_Range)
+                            yield return StartCoroutine(IE_CastSkill(T_Caster, skill));
                     } }
+                else
+                {
+                    yield return StartCoroutine(IE_CastSkill(T_Caster, skill));
+                }
                 BattleRules.AfterEnemyActionBuffJudge(T_Caster);
                 yield return new WaitForSeconds(0.3f);
 

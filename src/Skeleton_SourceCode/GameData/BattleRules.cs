@@ -645,7 +645,7 @@ public class BattleRules : MonoBehaviour {
     /// 卡牌效果的移动，走这一条路
     /// </summary>
     public IEnumerator Move(Transform T_self, Transform T_Target, HexGrid TargetGrid) {
-        if (TargetGrid != null && TargetGrid.T_Character != null) //目标处有人则无法移动
+        if (TargetGrid == null || TargetGrid.T_Character != null) //没有目标格或目标处有人则无法移动
         {
             yield break;
         }
@@ -906,7 +906,8 @@ public class BattleRules : MonoBehaviour {
                     }
                     break;
                 case 21405:
-                    if (playedcard.Card_Type == Card.CardType.攻 || !T_Target.GetComponent<CharacterInstance>().IsFaceTo(T_Self)) {
+                    Character C_Target = T_Target.GetComponent<CharacterInstance>().Me;
+                    if (playedcard.Card_Type == Card.CardType.攻 && (int)C_Target.B_FaceDirection + (int)C_Target.GetDirection(C_Self) == 7) {
                         int increase = theCard.bUpdated ? 50 : 30;
                         var c = C_Self.customValues.GetCustomValue("DamageIncrease");
                         c.Value += increase;

@@ -437,7 +437,7 @@ namespace GameData
                         IntentionText.text = "(" + IntentionText.text + ")×" + (Skill.ExtraExecute + 1);
                     }
                 }
-                switch (Me.NextSkill.actionType)
+                switch (Skill.actionType)
                 {
                     case Skill.ActionType.Damage:
                         IntentionIcon2.sprite = Resources.Load<Sprite>("Image/UI_Image/IntentionIcon/Attack");
@@ -446,7 +446,7 @@ namespace GameData
                         IntentionIcon2.sprite = Resources.Load<Sprite>("Image/UI_Image/Armor");
                         break;
                     case Skill.ActionType.Buff:
-                        Card C_Buff = StaticData.GetCard(BattleManager.INSTANCE.AllCards, Me.NextSkill.BuffID, false);
+                        Card C_Buff = StaticData.GetCard(BattleManager.INSTANCE.AllCards, Skill.BuffID, false);
                         if (C_Buff.Card_Color == Clique_Color.Black)
                         {
                             IntentionIcon2.sprite = Resources.Load<Sprite>("Image/UI_Image/IntentionIcon/DealDebuff");
@@ -488,10 +488,10 @@ namespace GameData
                         break;
                 }
 
-                if (Me.NextSkill.BuffID > 0 && Me.NextSkill.actionType != Skill.ActionType.Buff)
+                if (Skill.BuffID > 0 && Skill.actionType != Skill.ActionType.Buff)
                 {
                     IntentionIcon1.enabled = true;
-                    Card C_Buff = StaticData.GetCard(BattleManager.INSTANCE.AllCards, Me.NextSkill.BuffID, false);
+                    Card C_Buff = StaticData.GetCard(BattleManager.INSTANCE.AllCards, Skill.BuffID, false);
                     if (C_Buff.Card_Color == Clique_Color.Black)
                     {
                         IntentionIcon1.sprite = Resources.Load<Sprite>("Image/UI_Image/IntentionIcon/Debuff");

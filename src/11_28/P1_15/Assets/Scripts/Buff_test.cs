@@ -69,11 +69,12 @@ public class PointCheckBuffIcon : MonoBehaviour, UnityEngine.EventSystems.IPoint
                     Hero_Buff.transform.Find("Text_Info").GetComponent<Text>().text = card.bUpdated ? card.UpdatedIntro : card.CardIntro;
 
                     
-                    Height = Mathf.CeilToInt( Hero_Buff.transform.Find("Text_Info").GetComponent<Text>().text.Length / 8f) * 32;
-                    Hero_Buff.GetComponent<RectTransform>().sizeDelta = new Vector2(Hero_Buff.GetComponent<RectTransform>().sizeDelta.x, Height );
+                    float Hero_BuffHeight = Mathf.CeilToInt( Hero_Buff.transform.Find("Text_Info").GetComponent<Text>().text.Length / 8f) * 32;
+                    Hero_Buff.GetComponent<RectTransform>().sizeDelta = new Vector2(Hero_Buff.GetComponent<RectTransform>().sizeDelta.x, Hero_BuffHeight );
+                    Height += Hero_BuffHeight;
 
                 }
-                ContentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(ContentPanel.GetComponent<RectTransform>().sizeDelta.x, Charainfo.B_TiggerCards.Count * Height);
+                ContentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(ContentPanel.GetComponent<RectTransform>().sizeDelta.x, Height);
                 break;
             default:break;
         }

@@ -556,7 +556,7 @@ public class BattleManager : MonoBehaviour
                 case 21102:
                     // 把生命值最低的敌人作为索敌目标
 
-                    List<Transform> list = BattleRules.GetAllTarget(T_Chara, TargetType.enemy);             // 获取所有敌人
+                    List<Transform> list = BattleRules.GetAllTarget(T_Chara, TargetType.enemy) ?? new List<Transform>();             // 获取所有敌人
                     int min = int.MaxValue;
                     Transform minChara = null;
                     foreach (var item in list)
@@ -567,13 +567,14 @@ public class BattleManager : MonoBehaviour
                             min = item.GetComponent<CharacterInstance>().Me.B_CurrentHP;
                         }
                     }
+                    if (minChara == null) break;       // 范围内没有敌人，留到下次行动结束
 
                     Character Me = minChara.GetComponent<CharacterInstance>().Me;
                     HexGrid NowHexGird = HexManager.INSTANCE.Find(Me.B_location);
                     List<HexGrid> NeighBors = NowHexGird.GetAllNeighbors();
                     foreach (var item in NeighBors)
                     {
-                        
+                        if (item == null) continue;        // 场地外没有格子
                         if ((int)Me.B_FaceDirection + (int)(NeighBors[0].GetDirection(item)) == NeighBors.Count)
                         {
                             if (BattleRules.Flash(T_Chara, T_Chara, item.location))

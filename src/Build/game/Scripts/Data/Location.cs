@@ -49,13 +49,13 @@ namespace GameData
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return obj is Location B && Equals(B);
         }
 
         public override int GetHashCode()
         {
 
-            return base.GetHashCode();
+            return x * 31 + y;
         }
 
         public bool Equals(Location B)
