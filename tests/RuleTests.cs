@@ -320,6 +320,43 @@ public class RuleTests
         Assert.Equal(0, Engine.ExceptionCount);
     }
 
+    [Fact]
+    public void PlayedCardsClearTheirHighlightKeepAVariableCostAndShowUpgradedNumbers()
+    {
+        var host = global::Battle.Start(1, s => { s.Deck(20200, 20100, 11305); s.Team[0].CardsPileOnGames[1].bUpdated = true; });
+        global::Battle.HeroTurn(host);
+        Assert.StartsWith("造成60%<color=#7E4C99>(10点)", global::Battle.Card("影袭").CardInfo.text);   // the upgraded intro's numbers
+        global::Battle.Play(host, "影遁");   // on 夜刃 himself: his hex is lit while the card is held, then cleared
+        Assert.Equal(HexGrid.ShowingType.Normal, HexManager.INSTANCE.Find(Me(H("夜刃")).B_location).showingType);
+
+        Assert.Equal("塞拉", global::Battle.EndTurns(host, 1));
+        global::Battle.Play(host, "储能");   // X: all 3 energy
+        Assert.Equal("0/3", Game.Text("Canvas/Mana/Text"));
+        var storing = CardManager.INSTANCE.DiscardPile.Single(c => c.CardID == 11305);
+        Assert.True(storing.CheckEnergeEnough(H("塞拉")));   // still X, not 3
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void DeadlyAddsItsBonusOnlyFromBehindAndUpgradedInertiaDrawsFromAllItsCards()
+    {
+        var host = global::Battle.Start(1, s => { s.Deck(21405, 20100); s.Hero(3).Range = 9; });
+        global::Battle.HeroTurn(host);
+        global::Battle.Play(host, "致命");
+        global::Battle.Play(host, "影袭", global::Battle.At(Host.ScreenPoint(At(4, 2).gameObject)));   // from the front
+        Character y = Me(H("夜刃"));
+        Assert.Equal(0, y.customValues.GetCustomValue("DamageIncrease").Value);
+
+        var inertia = new Card(StaticData.GetCard(StaticData.AllCards, 21402)) { bTrigger = true, bUpdated = true };
+        var script = Game.Find("BattleManager").GetComponent<CardScript>();
+        for (int i = 0; i < 20; i++) script.Card_21402(inertia, H("夜刃"), H("夜刃"));   // a 0-cost purple habit card or 影刃
+        var got = Game.Find("Canvas/HandPanel").GetComponentsInChildren<CardInstance>().Select(c => c.theCard).ToList();
+        Assert.Equal(20, got.Count);
+        Assert.True(got.Count(c => c.CardID == 21100) < 10);
+        Assert.All(got, c => Assert.True(c.bUpdated));
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
     // 定向闪现 (21102): when 夜刃's action ends, behind the enemy with the least HP in his range
     [Fact]
     public void DirectedFlashWaitsForAnEnemyInRangeAndLandsBesideOneAtTheEdge()

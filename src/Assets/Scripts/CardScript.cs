@@ -310,7 +310,7 @@ public class CardScript : MonoBehaviour {
                 CardManager.INSTANCE.ExileACard(cardInHand);
                 energeGained++;
             }
-            if (card.bUpdated && card1.Card_Color == Clique_Color.Black) {
+            else if (card.bUpdated && card1.Card_Color == Clique_Color.Black) {
                 CardManager.INSTANCE.ExileACard(cardInHand);
                 energeGained++;
             }
@@ -1023,9 +1023,9 @@ public class CardScript : MonoBehaviour {
                 if (C.Card_Type == Card.CardType.惯 &&C.Card_Color == Clique_Color.Purple && C.CardCost == 0) {
                     cards.Add(C);
                 }
-                if (card.bUpdated) cards.Add(StaticData.GetCard(StaticData.AllCards, 21100, false));
             }
-            BattleRules.GetCards(T_Self, cards[UnityEngine.Random.Range(0, cards.Count)].CardID, card.bUpdated);
+            if (card.bUpdated) cards.Add(StaticData.GetCard(StaticData.AllCards, 21100, false));
+            if (cards.Count > 0) BattleRules.GetCards(T_Self, cards[UnityEngine.Random.Range(0, cards.Count)].CardID, card.bUpdated);
         }
     }
 

@@ -60,6 +60,7 @@ public class UI_CardChoosePanel : MonoBehaviour {
             clickButton.interactable = true;
         }else{
             foreach( Transform T_c in HandPanel){
+                T_c.Find("Button").gameObject.GetComponent<Button>().onClick.RemoveAllListeners();
                 T_c.Find("Button").gameObject.GetComponent<Button>().onClick.AddListener(() => OnClick_ChooseCard(T_c, true));
             }
             Button clickButton = gameObject.transform.Find("Button").GetComponent<Button>();

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-public class CardSelectedJudge : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+public class CardSelectedJudge : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler, IEndDragHandler
 {
     private bool bChooseState;
     private bool bOnDrag;
@@ -49,6 +49,7 @@ public class CardSelectedJudge : MonoBehaviour, IPointerDownHandler, IPointerUpH
 
     public void OnDrag(PointerEventData eventData)
     {
+        bOnDrag = true;
         Debug.Log(bOnDrag);
     }
 

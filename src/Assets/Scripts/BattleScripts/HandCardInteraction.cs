@@ -238,6 +238,7 @@ public class HandCardInteraction : MonoBehaviour, IDragHandler, IPointerDownHand
             {
                 HexGrid caster_hexGrid = HexManager.INSTANCE.Find(Caster.B_location);
                 caster_hexGrid.SetShowingType(HexGrid.ShowingType.Ally_SkillTarget);
+                CardRangeGrid.Add(caster_hexGrid);
             }
             else
             {

@@ -219,9 +219,9 @@ namespace GameData
             {
                 return charactor.B_Range;
             }
-            if (int.TryParse(RangeType, out number))
+            if (int.TryParse(RangeType, out int range))
             {
-                return number;
+                return range;
             }
             return number;
         }
@@ -538,16 +538,17 @@ namespace GameData
         public IEnumerator ShowSpecificNum(Transform T_Self, bool enable)
         {
             yield return 0;
+            string Intro = theCard.bUpdated ? theCard.UpdatedIntro : theCard.CardIntro;
             if (!enable)
             {
-                this.CardInfo.text = theCard.CardIntro;
+                this.CardInfo.text = Intro;
                 yield break;
             }
             Character Self = T_Self.GetComponent<CharacterInstance>().Me;
-            MatchCollection PercentNum = Regex.Matches(theCard.CardIntro, @"(\d+)\%");
-            MatchCollection AttributeText = Regex.Matches(theCard.CardIntro, @"\%(\w{2})");
+            MatchCollection PercentNum = Regex.Matches(Intro, @"(\d+)\%");
+            MatchCollection AttributeText = Regex.Matches(Intro, @"\%(\w{2})");
             int MatchNum = Mathf.Min(PercentNum.Count, AttributeText.Count);
-            string CardIntroText = theCard.CardIntro;
+            string CardIntroText = Intro;
             int insertIndex = 0;
             for (int i = 0; i < MatchNum; i++)
             {

@@ -35,6 +35,7 @@ public class CardManager : MonoBehaviour
             Pile.Add(new Card(c));
         }
         DrawPile = Pile;
+        transform.Find("/Canvas/DrawPile").GetComponentInChildren<Text>().text = DrawPile.Count.ToString();
     }
     public List<Transform> DrawCards(int Num)
     {
@@ -111,11 +112,12 @@ public class CardManager : MonoBehaviour
         {
             Skill.Invoke(CS, new object[] { card, Self, Target });
         }
+        int cost = card.B_CardCost;
         if (card.B_CardCost < 0)
         {
-            card.B_CardCost = Self.GetComponent<CharacterInstance>().Me.B_Energy;
+            cost = Self.GetComponent<CharacterInstance>().Me.B_Energy;
         }
-        BattleRules.CostEnerge(Self, card.B_CardCost);
+        BattleRules.CostEnerge(Self, cost);
         BattleRules.AfterPlayCardBuffJudge(card, Target);
 
         ThisTurnPlayed.Add(card);
