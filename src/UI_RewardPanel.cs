@@ -131,8 +131,8 @@ public class UI_RewardPanel : MonoBehaviour
     {
         hero.RewardList[1].CardCost = 2;
         transform.Find("ScrollPanel").gameObject.SetActive(true);
-        Transform Rew_ScorllPanel = transform.Find("ScrollPanel/ViewPanel/Content");
-        Rew_ScorllPanel.gameObject.SetActive(true);
+        Transform Rew_ScrollPanel = transform.Find("ScrollPanel/ViewPanel/Content");
+        Rew_ScrollPanel.gameObject.SetActive(true);
         SetTitleText("选择一张" + hero.Name + "牌堆中的卡进行升级：", 16);
         List<Card> cardList = new List<Card>();
         foreach (Card i in hero.CardsPileOnGames)
@@ -143,11 +143,11 @@ public class UI_RewardPanel : MonoBehaviour
             }
         }
 
-        GameObject SortPanel_Ins = CreateSortPanel(hero.Name, cardList, Rew_ScorllPanel);
+        GameObject SortPanel_Ins = CreateSortPanel(hero.Name, cardList, Rew_ScrollPanel);
 
         float Panel_height = SortPanel_Ins.GetComponent<RectTransform>().sizeDelta.y;
-        Rew_ScorllPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(0, Panel_height + 20);
-        Rew_ScorllPanel.GetComponent<RectTransform>().localPosition = new Vector3(0, -(Panel_height + 20) / 2, 0);
+        Rew_ScrollPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(0, Panel_height + 20);
+        Rew_ScrollPanel.GetComponent<RectTransform>().localPosition = new Vector3(0, -(Panel_height + 20) / 2, 0);
 
         CardInstance[] CardInSortPiles = SortPanel_Ins.GetComponentsInChildren<CardInstance>();
 
@@ -170,15 +170,15 @@ public class UI_RewardPanel : MonoBehaviour
         hero.RewardList[3].CardCost = 3;
 
         transform.Find("ScrollPanel").gameObject.SetActive(true);
-        Transform Rew_ScorllPanel = transform.Find("ScrollPanel/ViewPanel/Content");
-        Rew_ScorllPanel.gameObject.SetActive(true);
+        Transform Rew_ScrollPanel = transform.Find("ScrollPanel/ViewPanel/Content");
+        Rew_ScrollPanel.gameObject.SetActive(true);
         SetTitleText("选择一张" + hero.Name + "牌堆中的卡删除：", 16);
 
-        GameObject SortPanel_Ins = CreateSortPanel(hero.Name, hero.CardsPileOnGames, Rew_ScorllPanel);
+        GameObject SortPanel_Ins = CreateSortPanel(hero.Name, hero.CardsPileOnGames, Rew_ScrollPanel);
 
         float Panel_height = SortPanel_Ins.GetComponent<RectTransform>().sizeDelta.y;
-        Rew_ScorllPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(0, Panel_height + 20);
-        Rew_ScorllPanel.GetComponent<RectTransform>().localPosition = new Vector3(0, -(Panel_height + 20) / 2, 0);
+        Rew_ScrollPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(0, Panel_height + 20);
+        Rew_ScrollPanel.GetComponent<RectTransform>().localPosition = new Vector3(0, -(Panel_height + 20) / 2, 0);
 
         CardInstance[] CardInSortPiles = SortPanel_Ins.GetComponentsInChildren<CardInstance>();
 
@@ -197,7 +197,7 @@ public class UI_RewardPanel : MonoBehaviour
         clickBoxPanel.gameObject.SetActive(true);
         clickBoxPanel.Find("CharacterName").GetComponentInChildren<Text>().text = hero.Name;
         clickBoxPanel.Find("CharacterInset/Image").GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Characters/" + hero.InsetID);
-        clickBoxPanel.Find("Button_ConFirm").GetComponent<Button>().onClick.AddListener(() => OnClickButton_Confrim());
+        clickBoxPanel.Find("Button_ConFirm").GetComponent<Button>().onClick.AddListener(() => OnClickButton_Confirm());
 
         SetTitleText("任意分配5点属性点：", 18);
 
@@ -275,7 +275,7 @@ public class UI_RewardPanel : MonoBehaviour
         transform.Find("ClickBoxPanel/Button_ConFirm").GetComponent<Button>().interactable = Improve_Attribute == 0 ? true : false;
     }
 
-    public void OnClickButton_Confrim()
+    public void OnClickButton_Confirm()
     {
         OnClosePanel();
     }
@@ -380,8 +380,8 @@ public class UI_RewardPanel : MonoBehaviour
         for (int i = Num; i >= 1; i--)
         {
             yield return 0;
-            float Lerf = i / (float)Num;
-            Card_ins.transform.localScale = new Vector3(Lerf, Lerf, Lerf);
+            float Lerp = i / (float)Num;
+            Card_ins.transform.localScale = new Vector3(Lerp, Lerp, Lerp);
             Card_ins.transform.localPosition += MoveDistance / Num;
         }
         Destroy(Card_ins.gameObject);

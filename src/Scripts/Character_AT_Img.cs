@@ -24,7 +24,7 @@ public class Character_AT_Img : MonoBehaviour
 
     public void OnClick_Character_AT_Img()
     {
-        T_charactor.GetComponent<CharacterInstance>().SelcectedCharacter(true);
+        T_charactor.GetComponent<CharacterInstance>().SelectedCharacter(true);
     }
 
     //控制显示

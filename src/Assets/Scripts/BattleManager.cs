@@ -51,7 +51,7 @@ public class BattleManager : MonoBehaviour
         {
             foreach (var chara in T_CharaList)
             {
-                chara.GetComponent<CharacterInstance>().SelcectedCharacter(false);
+                chara.GetComponent<CharacterInstance>().SelectedCharacter(false);
             }
         }
     }
@@ -247,7 +247,7 @@ public class BattleManager : MonoBehaviour
             HexManager.INSTANCE.Find(Chara.B_location).SetShowingType(HexGrid.ShowingType.Enemy_Selected);
             OnStartActionBuffJudge(T_Chara);    // 检查Buff
             bPlayerTurn = false; // 玩家行动标记关闭
-            yield return StartCoroutine(SkillManager.INSTANCE.IE_DoMonterAction(T_Chara));
+            yield return StartCoroutine(SkillManager.INSTANCE.IE_DoMonsterAction(T_Chara));
 
             //结束转换角色
             OnEndCharacterAction(T_Chara);
@@ -570,8 +570,8 @@ public class BattleManager : MonoBehaviour
                     if (minChara == null) break;       // 范围内没有敌人，留到下次行动结束
 
                     Character Me = minChara.GetComponent<CharacterInstance>().Me;
-                    HexGrid NowHexGird = HexManager.INSTANCE.Find(Me.B_location);
-                    List<HexGrid> NeighBors = NowHexGird.GetAllNeighbors();
+                    HexGrid NowHexGrid = HexManager.INSTANCE.Find(Me.B_location);
+                    List<HexGrid> NeighBors = NowHexGrid.GetAllNeighbors();
                     foreach (var item in NeighBors)
                     {
                         if (item == null) continue;        // 场地外没有格子

@@ -888,8 +888,8 @@ public class CardScript : MonoBehaviour {
             foreach (Transform T in BattleManager.INSTANCE.T_CharaList) {
                 Character that = T.GetComponent<CharacterInstance>().Me;
                 if (that.Chara_Type == Chara_Type.Heros) {
-                    int hp = that.GetDistance(target);
-                    if (dis > hp) dis = hp;
+                    int distance = that.GetDistance(target);
+                    if (dis > distance) dis = distance;
                 }
             }
             if (self.GetDistance(target) == dis) {

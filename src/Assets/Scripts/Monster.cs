@@ -96,12 +96,12 @@ namespace GameData
                     ActionID = useAbles[UnityEngine.Random.Range(0, useAbles.Count)];
                     break;
                 case ActionAI.Depending:
-                    int DistanceFromNearstEnermy = GetNearestEnemyDistance();
+                    int DistanceFromNearestEnemy = GetNearestEnemyDistance();
                     if (AIParam.Length > 0)
                     {
                         foreach(int a in AIParam)
                         {
-                            if(DistanceFromNearstEnermy > a)
+                            if(DistanceFromNearestEnemy > a)
                             {
                                 ActionID++;
                             }
@@ -129,31 +129,31 @@ namespace GameData
         }
         private int GetNearestEnemyDistance() 
         {
-            int Nearst = 99;
+            int Nearest = 99;
 
-            foreach (Transform T_Charcter in BattleManager.INSTANCE.T_CharaList)
+            foreach (Transform T_Character in BattleManager.INSTANCE.T_CharaList)
             {
-                Character A_Character = T_Charcter.GetComponent<CharacterInstance>().Me;
+                Character A_Character = T_Character.GetComponent<CharacterInstance>().Me;
                 if (A_Character.Chara_Camp != Chara_Camp)
                 {
                    int nDistance = HexManager.INSTANCE.Find(B_location).GetDistance(HexManager.INSTANCE.Find(A_Character.B_location));
-                    if (nDistance < Nearst)
+                    if (nDistance < Nearest)
                     {
-                        Nearst = nDistance;
+                        Nearest = nDistance;
                     }
                 }
             }
 
-            return Nearst;
+            return Nearest;
         }
         private int GetAIScript(int ScriptID) 
         {
             switch (ScriptID)
             {
                 case 1018:
-                    foreach (Transform T_Charcter in BattleManager.INSTANCE.T_CharaList)
+                    foreach (Transform T_Character in BattleManager.INSTANCE.T_CharaList)
                     {
-                        Character A_Character = T_Charcter.GetComponent<CharacterInstance>().Me;
+                        Character A_Character = T_Character.GetComponent<CharacterInstance>().Me;
                         if (A_Character.Chara_Camp != Chara_Camp && IsFaceTo(A_Character))
                         {
                         }

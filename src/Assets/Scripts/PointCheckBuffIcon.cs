@@ -87,20 +87,20 @@ public class PointCheckBuffIcon : MonoBehaviour, UnityEngine.EventSystems.IPoint
         int Buff_Num = 0;
         foreach (GameData.Buff buff in buffs)
         {
-            GameObject Instand_Buff = (GameObject)Instantiate(Resources.Load("Prefabs/CharacterInstance/BuffContentUI"), ContentPanel.transform);
+            GameObject Instance_Buff = (GameObject)Instantiate(Resources.Load("Prefabs/CharacterInstance/BuffContentUI"), ContentPanel.transform);
        
             if (transform.name == "Buff")
             {
-                Instand_Buff.GetComponent<Image>().color = Green;
-                Instand_Buff.GetComponentInChildren<Image>().color = Green;
+                Instance_Buff.GetComponent<Image>().color = Green;
+                Instance_Buff.GetComponentInChildren<Image>().color = Green;
             }
             string Title = buff.BuffCard.CardTitle + ( buff.stack>0?"( "+buff.stack +"层)" : string.Empty) ;
             string Intro = buff.BuffCard.CardIntro;
 
 
-            Instand_Buff.transform.Find("Text_Title").GetComponent<Text>().text = Title;
-            Instand_Buff.transform.Find("Text_Info").GetComponent<Text>().text = Intro;
-            Height = Instand_Buff.GetComponent<RectTransform>().rect.height;
+            Instance_Buff.transform.Find("Text_Title").GetComponent<Text>().text = Title;
+            Instance_Buff.transform.Find("Text_Info").GetComponent<Text>().text = Intro;
+            Height = Instance_Buff.GetComponent<RectTransform>().rect.height;
 
 
          
@@ -123,11 +123,11 @@ public class PointCheckBuffIcon : MonoBehaviour, UnityEngine.EventSystems.IPoint
             }
         }
 
-        float A = transform.name == "Buff" ? Buff_Num : Debuff_Num;
+        float Panel_Num = transform.name == "Buff" ? Buff_Num : Debuff_Num;
 
 
 
-        ContentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(ContentPanel.GetComponent<RectTransform>().sizeDelta.x, A * Height);
+        ContentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(ContentPanel.GetComponent<RectTransform>().sizeDelta.x, Panel_Num * Height);
     }
 
    public void OnPointerExit(UnityEngine.EventSystems.PointerEventData eventData)

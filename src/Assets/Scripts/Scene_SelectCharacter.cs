@@ -17,8 +17,8 @@ public class Scene_SelectCharacter : MonoBehaviour {
     void Start () {
         AllHeros = StaticData.GetHeroList();
         Transform Canvas = gameObject.transform.Find("/Canvas");
-        Canvas.Find("ViewCardPile/Button_Leave").GetComponent<Button>().onClick.AddListener(OnChickButton_CardPile_Leave);
-        gameObject.transform.Find("Button_Start").GetComponent<Button>().onClick.AddListener(OnChickButton_StartGame);
+        Canvas.Find("ViewCardPile/Button_Leave").GetComponent<Button>().onClick.AddListener(OnClickButton_CardPile_Leave);
+        gameObject.transform.Find("Button_Start").GetComponent<Button>().onClick.AddListener(OnClickButton_StartGame);
 
         SetCharacterPanel();
     }
@@ -35,12 +35,12 @@ public class Scene_SelectCharacter : MonoBehaviour {
             Transform CharacterPanel = T_button.Find("CharacterButton");
             foreach (Transform Child in CharacterPanel)
             {
-                Child.GetComponentInChildren<Button>().onClick.AddListener(() => OnChickButton_Character(Child));
+                Child.GetComponentInChildren<Button>().onClick.AddListener(() => OnClickButton_Character(Child));
             }
         }
     }
 
-    void OnChickButton_Character(Transform ButtonTransform)
+    void OnClickButton_Character(Transform ButtonTransform)
     {
         string sCharID = ButtonTransform.name.Replace("Character_", string.Empty);
         int nCharID = -1;
@@ -58,7 +58,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
                 {
                     if (child.name == "Character_" + theHero.CharacterID.ToString())
                     {
-                        OnChickButton_UnSelected(child);
+                        OnClickButton_UnSelected(child);
                         return;
                     }
                 }
@@ -73,7 +73,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
                         unSelectTransform.Find("Image_Inset").GetComponent<Image>().sprite = ButtonTransform.Find("Image_Inset").GetComponent<Image>().sprite;
                         unSelectTransform.Find("Image_Inset").GetComponent<Image>().color = ButtonTransform.Find("Image_Inset").GetComponent<Image>().color;
                         unSelectTransform.Find("Image_Frame").GetComponent<Image>().color = ButtonTransform.Find("Image_Frame").GetComponent<Image>().color;
-                        unSelectTransform.GetComponentInChildren<Button>().onClick.AddListener(() => OnChickButton_UnSelected(unSelectTransform));
+                        unSelectTransform.GetComponentInChildren<Button>().onClick.AddListener(() => OnClickButton_UnSelected(unSelectTransform));
                         break;
                     }
                 }
@@ -86,7 +86,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
         }
     }
 
-    void OnChickButton_CardPile(Hero hero)
+    void OnClickButton_CardPile(Hero hero)
     {
         Transform Canvas = gameObject.transform.Find("/Canvas");
         Canvas.Find("ViewCardPile").gameObject.SetActive(true);
@@ -97,7 +97,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
         }
     }
 
-    void OnChickButton_CardPile_Leave()
+    void OnClickButton_CardPile_Leave()
     {
         Transform Canvas = gameObject.transform.Find("/Canvas");
         Transform P_PileContent = Canvas.Find("ViewCardPile/CardPanel/ScrollRect/ViewPanel/Content");
@@ -108,7 +108,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
         gameObject.transform.Find("/Canvas/ViewCardPile").gameObject.SetActive(false);
     }
 
-    void OnChickButton_UnSelected(Transform ButtonTransform)
+    void OnClickButton_UnSelected(Transform ButtonTransform)
     {
         string sCharID = ButtonTransform.name.Replace("Character_", string.Empty);
         int nCharID = -1;
@@ -125,7 +125,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
         gameObject.transform.Find("Button_Start").GetComponent<Button>().interactable = false;
     }
 
-    void OnChickButton_StartGame()
+    void OnClickButton_StartGame()
     {
         PlayerData playerData = new PlayerData();
         foreach (Hero hero in TeamMembers)
@@ -146,7 +146,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
         InfoPanel.Find("CharacterInset/Image").GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Characters/" + hero.InsetID.ToString());
         InfoPanel.Find("Text_Talent/Talent").GetComponent<Text>().text = hero.PassiveSkillInfo;
         InfoPanel.Find("Button_CardPile").GetComponent<Button>().onClick.RemoveAllListeners();
-        InfoPanel.Find("Button_CardPile").GetComponent<Button>().onClick.AddListener(()=> OnChickButton_CardPile(hero));
+        InfoPanel.Find("Button_CardPile").GetComponent<Button>().onClick.AddListener(()=> OnClickButton_CardPile(hero));
         foreach (Transform Child in InfoPanel.Find("Text_Borad"))
         {
             string sValue = hero.GetType().GetField(Child.name).GetValue(hero).ToString();

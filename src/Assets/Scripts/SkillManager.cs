@@ -64,7 +64,7 @@ namespace GameData
         /// </summary>
         /// <param name="T_Caster">行动角色</param>
         /// <returns></returns>
-        public IEnumerator IE_DoMonterAction(Transform T_Caster)
+        public IEnumerator IE_DoMonsterAction(Transform T_Caster)
         {
             Monster monsterData = (Monster)T_Caster.GetComponent<CharacterInstance>().Me;
             foreach (Skill skill in monsterData.ThisTurnAction)
@@ -212,12 +212,12 @@ namespace GameData
                             BattleRules.DrawCards(T_Character, skill.Num);
                             break;
                         case Skill.ActionType.GetCards:
-                            bool extraToCushion = false;
+                            bool updated = false;
                             if (!string.IsNullOrEmpty(skill.OtherInfo))
                             {
-                                extraToCushion = true;
+                                updated = true;
                             }
-                            BattleRules.GetCards(T_Character, skill.Num, extraToCushion);
+                            BattleRules.GetCards(T_Character, skill.Num, updated);
 
                             break;
                         case Skill.ActionType.Summon:

@@ -55,8 +55,8 @@ public class StartMenu : MonoBehaviour {
     {
         Transform Canvas = gameObject.transform.Find("/Canvas");
         Object UI_HelpPanel_Prefab = Resources.Load("UI/UI_HelpPanel");
-        var v_Noti = Instantiate(UI_HelpPanel_Prefab, Canvas) as GameObject;
-        v_Noti.SetActive(true);
+        var v_HelpPanel = Instantiate(UI_HelpPanel_Prefab, Canvas) as GameObject;
+        v_HelpPanel.SetActive(true);
     }
 
     public void StartNewGame()

@@ -24,7 +24,7 @@ public class UI_CardPile : MonoBehaviour
         switch (CardPile_Type)
         {
             case 0://卡组显示
-                SelectSortType.onValueChanged.AddListener(Selceted);
+                SelectSortType.onValueChanged.AddListener(Selected);
                 SortByCharacter();
                 break;
 
@@ -54,7 +54,7 @@ public class UI_CardPile : MonoBehaviour
         
     }
 
-    private void Selceted(int index)
+    private void Selected(int index)
     {
         CleanPanel();
         switch (index)

@@ -34,7 +34,7 @@ namespace GameData
             transform.name = Me.Name;
             ShowCharacterModel();
             StartCoroutine(SetCharacterData());
-            StartCoroutine(ShowCharacatorUI());
+            StartCoroutine(ShowCharacterUI());
             if (Me.Chara_Type == Chara_Type.Monsters)
             {
                 monsterData = (Monster)Me;
@@ -43,7 +43,7 @@ namespace GameData
 
         public void Update()
         {
-            MachingUILocation();
+            MatchingUILocation();
 
             Transform Herointention = transform.Find("Canvas/Name/HeroIntention");
             if (Me.B_TiggerCards.Count > 0)
@@ -111,7 +111,7 @@ namespace GameData
             }
         }
 
-        IEnumerator ShowCharacatorUI()
+        IEnumerator ShowCharacterUI()
         {
             yield return 0;
             Image HP_Bar_Color = HP_Bar.transform.Find("Fill Area/Fill").GetComponent<Image>();
@@ -202,22 +202,22 @@ namespace GameData
             }
         }
 
-        public void MachingUILocation()
+        public void MatchingUILocation()
         {
             //生命条坐标修正
-            float HeathBarYOffset = 0.4f;
+            float HealthBarYOffset = 0.4f;
             float NameYOffset = Y_Offset + 0.2f;
-            Vector3 Loc_HP_Bar = new Vector3(transform.position.x, transform.position.y - HeathBarYOffset, transform.position.z);
+            Vector3 Loc_HP_Bar = new Vector3(transform.position.x, transform.position.y - HealthBarYOffset, transform.position.z);
             HP_Bar.transform.position = Camera.main.WorldToScreenPoint(Loc_HP_Bar);
-            Vector3 Loc_NameBar = Loc_HP_Bar + new Vector3(0, HeathBarYOffset + NameYOffset, 0);
+            Vector3 Loc_NameBar = Loc_HP_Bar + new Vector3(0, HealthBarYOffset + NameYOffset, 0);
             MyName.transform.position = Camera.main.WorldToScreenPoint(Loc_NameBar);
             //Bar大小修正
             Camera mainCamera = Camera.main;
             if (mainCamera.transform.GetComponent<CameraController>() != null)
             {
-                float temp = mainCamera.transform.GetComponent<CameraController>().InitialFov / mainCamera.fieldOfView;
-                HP_Bar.transform.localScale = new Vector3(temp, temp, temp);
-                MyName.transform.localScale = new Vector3(temp, temp, temp);
+                float scale = mainCamera.transform.GetComponent<CameraController>().InitialFov / mainCamera.fieldOfView;
+                HP_Bar.transform.localScale = new Vector3(scale, scale, scale);
+                MyName.transform.localScale = new Vector3(scale, scale, scale);
             }
         }
 
@@ -282,17 +282,17 @@ namespace GameData
 
         public void SetBuffUI()
         {
-            bool judge2 = false;
-            bool judge1 = false;
+            bool bHaveDebuff = false;
+            bool bHaveBuff = false;
             foreach (var item in Me.BuffList)
             {
                 if (item.BuffCard.Card_Color == Clique_Color.Black)
-                    judge2 = true;
+                    bHaveDebuff = true;
                 else if (item.BuffCard.Card_Color == Clique_Color.White)
-                    judge1 = true;
+                    bHaveBuff = true;
             }
-            BuffIcon.gameObject.SetActive(judge1);
-            DebuffIcon.gameObject.SetActive(judge2);
+            BuffIcon.gameObject.SetActive(bHaveBuff);
+            DebuffIcon.gameObject.SetActive(bHaveDebuff);
         }
 
         /// <summary>
@@ -595,7 +595,7 @@ namespace GameData
             }
             if (BattleManager.INSTANCE.bCanSelectCharacter)
             {
-                SelcectedCharacter(true);
+                SelectedCharacter(true);
             }
         }
 
@@ -644,7 +644,7 @@ namespace GameData
             }
         }
 
-        public void SelcectedCharacter(bool Judge)
+        public void SelectedCharacter(bool Judge)
         {
             if (Judge)
             {
@@ -652,7 +652,7 @@ namespace GameData
                 foreach (Transform item in BattleManager.INSTANCE.T_CharaList)
                 {
                     if (item != transform)
-                        item.GetComponent<CharacterInstance>().SelcectedCharacter(false);
+                        item.GetComponent<CharacterInstance>().SelectedCharacter(false);
                 }
             }
             else

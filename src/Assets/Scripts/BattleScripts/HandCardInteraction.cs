@@ -218,13 +218,13 @@ public class HandCardInteraction : MonoBehaviour, IDragHandler, IPointerDownHand
     }
     private Transform GetTarget(PointerEventData eventData)
     {
-        Transform transform = null;
+        Transform hitTransform = null;
         Ray ray = Camera.main.ScreenPointToRay(eventData.position);
         if (Physics.Raycast(ray, out RaycastHit hit))
         {
-            transform = hit.collider.transform;
-            if (transform.GetComponent<CharacterInstance>() != null)
-                return transform;
+            hitTransform = hit.collider.transform;
+            if (hitTransform.GetComponent<CharacterInstance>() != null)
+                return hitTransform;
         }
         return null;
     }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class Character_SelectButton : MonoBehaviour
 {
     private Transform CharacterModel;
-    private bool bEnableBuffPabel = false;
+    private bool bEnableBuffPanel = false;
     private Color32 Green = new Color32(226, 240, 217, 208);
     private Color32 Blue = new Color32(189, 215, 238, 208);
     // Start is called before the first frame update
@@ -24,8 +24,8 @@ public class Character_SelectButton : MonoBehaviour
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         if(Physics.Raycast(ray, out RaycastHit hit))
         {
-            Transform transform = hit.collider.transform;
-            if(transform == CharacterModel)
+            Transform hitTransform = hit.collider.transform;
+            if(hitTransform == CharacterModel)
             {
                 ShowCharacterBuff(true);
                 return;
@@ -36,8 +36,8 @@ public class Character_SelectButton : MonoBehaviour
 
     private void ShowCharacterBuff(bool enable)
     {
-        if (bEnableBuffPabel == enable) return;
-        bEnableBuffPabel = enable;
+        if (bEnableBuffPanel == enable) return;
+        bEnableBuffPanel = enable;
         Transform StateDiscribe = transform.Find("Canvas/Name/StateDiscribe");
         if (enable == true)
         {
@@ -64,28 +64,28 @@ public class Character_SelectButton : MonoBehaviour
 
     private void CreateBuffDiscribe(Transform StateDiscribe, Buff buff)
     {
-        GameObject a = (GameObject)Instantiate(Resources.Load("Prefabs/CharacterInstance/BuffContentUI"), StateDiscribe);
-        a.name = buff.BuffCard.CardTitle;
+        GameObject buffContent = (GameObject)Instantiate(Resources.Load("Prefabs/CharacterInstance/BuffContentUI"), StateDiscribe);
+        buffContent.name = buff.BuffCard.CardTitle;
         string title = buff.BuffCard.CardTitle + (buff.stack > 0 ? ("( " + buff.stack + "层)") : string.Empty);
         string info = buff.BuffCard.CardIntro;
-        a.transform.Find("Text_Title").GetComponent<Text>().text = title;
-        a.transform.Find("Text_Info").GetComponent<Text>().text = info;
+        buffContent.transform.Find("Text_Title").GetComponent<Text>().text = title;
+        buffContent.transform.Find("Text_Info").GetComponent<Text>().text = info;
         if (buff.BuffCard.Card_Color == Clique_Color.White)
         {
-            a.GetComponent<Image>().color = Green;
-            a.GetComponentInChildren<Image>().color = Green;
+            buffContent.GetComponent<Image>().color = Green;
+            buffContent.GetComponentInChildren<Image>().color = Green;
         }
     }
 
     private void CreateCardDiscribe(Transform StateDiscribe, Card card)
     {
-        GameObject a = (GameObject)Instantiate(Resources.Load("Prefabs/CharacterInstance/BuffContentUI"), StateDiscribe);
-        a.name = card.CardTitle;
-        a.GetComponent<Image>().color = Blue;
-        a.GetComponentInChildren<Image>().color = Blue;
-        a.transform.Find("Text_Title").GetComponent<Text>().text = card.CardTitle;
-        a.transform.Find("Text_Info").GetComponent<Text>().text = card.bUpdated ? card.UpdatedIntro : card.CardIntro;
-        float height = Mathf.CeilToInt(a.transform.Find("Text_Info").GetComponent<Text>().text.Length / 8.0f)*32;
-        a.GetComponent<RectTransform>().sizeDelta = new Vector2(a.GetComponent<RectTransform>().sizeDelta.x,height);
+        GameObject cardContent = (GameObject)Instantiate(Resources.Load("Prefabs/CharacterInstance/BuffContentUI"), StateDiscribe);
+        cardContent.name = card.CardTitle;
+        cardContent.GetComponent<Image>().color = Blue;
+        cardContent.GetComponentInChildren<Image>().color = Blue;
+        cardContent.transform.Find("Text_Title").GetComponent<Text>().text = card.CardTitle;
+        cardContent.transform.Find("Text_Info").GetComponent<Text>().text = card.bUpdated ? card.UpdatedIntro : card.CardIntro;
+        float height = Mathf.CeilToInt(cardContent.transform.Find("Text_Info").GetComponent<Text>().text.Length / 8.0f)*32;
+        cardContent.GetComponent<RectTransform>().sizeDelta = new Vector2(cardContent.GetComponent<RectTransform>().sizeDelta.x,height);
     }
 }

@@ -415,7 +415,7 @@ namespace GameData
         {
             Lighted, UnLighted, Forbiddened
         }
-        public void DestoryCard()
+        public void DestroyCard()
         {
             GameObject.Destroy(this.gameObject);
         }

@@ -177,16 +177,16 @@ public class CardManager : MonoBehaviour
 
     public void ShowDiscardPanel()
     {
-        GameObject SGO = (GameObject)GameObject.Instantiate(Resources.Load("UI/ChooseCardPanel"),transform.Find("/Canvas"));
+        GameObject ChooseCardPanel = (GameObject)GameObject.Instantiate(Resources.Load("UI/ChooseCardPanel"),transform.Find("/Canvas"));
         PlayerData playerData = BattleManager.INSTANCE.Player;
         int draws=0;
         foreach(Hero hero in playerData.Team)
         {
             draws += hero.Draws;
         }
-        SGO.GetComponent<UI_CardChoosePanel>().nDiscardNum = transform.Find("/Canvas/HandPanel").childCount-draws;
-        SGO.GetComponent<UI_CardChoosePanel>().panelType = UI_CardChoosePanel.PanelType.DiscardCard;
-        SGO.GetComponent<UI_CardChoosePanel>().bEndTurn = true;
+        ChooseCardPanel.GetComponent<UI_CardChoosePanel>().nDiscardNum = transform.Find("/Canvas/HandPanel").childCount-draws;
+        ChooseCardPanel.GetComponent<UI_CardChoosePanel>().panelType = UI_CardChoosePanel.PanelType.DiscardCard;
+        ChooseCardPanel.GetComponent<UI_CardChoosePanel>().bEndTurn = true;
     }
 }
 
