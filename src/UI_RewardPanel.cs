@@ -252,7 +252,7 @@ public class UI_RewardPanel : MonoBehaviour
         }
         Improved_Times[attributeName] = times + addOrMinus;
 
-        attributeText.text = ((int)hero.GetType().GetField(attributeName).GetValue(hero)).ToString();
+        attributeText.text = hero.GetType().GetField(attributeName).GetValue(hero).ToString();
         transform.Find("ClickBoxPanel/Text_Borad/LeftNumber/image").GetComponentInChildren<Text>().text = Improve_Attribute.ToString();
 
         Button[] Buttons = transform.Find("ClickBoxPanel").GetComponentsInChildren<Button>();
@@ -396,7 +396,7 @@ public class UI_RewardPanel : MonoBehaviour
         SortPanel.name = PanelName;
         int SortRow = Mathf.FloorToInt(width / SortPanel.GetComponentInChildren<GridLayoutGroup>().cellSize.x);
         SortPanel.transform.Find("SortTitle").GetComponent<Text>().text = PanelName + " :  " + cardList.Count + "张牌";
-        height = Mathf.Ceil((float)cardList.Count / (float)SortRow) * SortPanel.GetComponentInChildren<GridLayoutGroup>().cellSize.y + 100;
+        height = Mathf.Ceil((float)cardList.Count / SortRow) * SortPanel.GetComponentInChildren<GridLayoutGroup>().cellSize.y + 100;
         SortPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
 
         foreach (Card i in cardList)

@@ -50,8 +50,7 @@ namespace GameData
             {
                 CardPile.AddRange(h.CardsPileOnGames);
             }
-            PlayerData data = this;
-            File.WriteAllText(StaticData.PlayerDataPath, JsonMapper.ToJson(data));
+            File.WriteAllText(StaticData.PlayerDataPath, JsonMapper.ToJson(this));
             
         }
         //加载

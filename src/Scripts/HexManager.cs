@@ -17,7 +17,7 @@ namespace GameData
         void Start()
         {
             INSTANCE = this;
-            Hexagon = (Object)Resources.Load("Prefabs/Environment Prefabs/Gameplay/FX Hexagon Green");
+            Hexagon = Resources.Load("Prefabs/Environment Prefabs/Gameplay/FX Hexagon Green");
         }
 
         // Update is called once per frame
@@ -35,14 +35,12 @@ namespace GameData
 
         public void CreateHexField(int X_Number,int Y_Number)
         {
-            List<HexGrid> createHexGrids = new List<HexGrid>();
             for(int y = 0; y < Y_Number; y++)
             {
                 int start = -y / 2;
                 for (int x = start; x < start+ X_Number; x++)
                 {            
-                    GameObject Hex = CreateHex(x, y);
-                    createHexGrids.Add(Hex.GetComponent<HexGrid>());
+                    CreateHex(x, y);
                 }
             }
             

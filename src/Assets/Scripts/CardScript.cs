@@ -104,7 +104,7 @@ public class CardScript : MonoBehaviour {
         List<Transform> PossibleT = BattleRules.GetAllTarget(T_Self, TargetType.enemy, -1);
         for (int i = 1; i <= n; i++) {
             if (PossibleT.Count > 0) {
-                Transform T = PossibleT[(UnityEngine.Random.Range(0, PossibleT.Count))];
+                Transform T = PossibleT[UnityEngine.Random.Range(0, PossibleT.Count)];
 
                 Debug.Log(T.name);
                 BattleRules.DealDamage(T_Self, T, AttributeType.Faith, 50, true);
@@ -130,7 +130,7 @@ public class CardScript : MonoBehaviour {
         List<Transform> PossibleT = BattleRules.GetAllTarget(T_Self, TargetType.enemy, -1);
         for (int i = 0; i < n; i++) {
             if (PossibleT.Count > 0) {
-                Transform T = PossibleT[(UnityEngine.Random.Range(0, PossibleT.Count))];
+                Transform T = PossibleT[UnityEngine.Random.Range(0, PossibleT.Count)];
 
                 BattleRules.DealDamage(T_Self, T, AttributeType.Faith, 40, true);
                 PossibleT.Remove(T);

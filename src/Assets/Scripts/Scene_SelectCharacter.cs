@@ -130,8 +130,7 @@ public class Scene_SelectCharacter : MonoBehaviour {
         PlayerData playerData = new PlayerData();
         foreach (Hero hero in TeamMembers)
         {
-            Hero aboxHero = new Hero(hero);
-            playerData.AddHero(aboxHero);
+            playerData.AddHero(new Hero(hero));
         }
         playerData.AutoSave();
 

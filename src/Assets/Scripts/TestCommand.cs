@@ -33,8 +33,7 @@ public class TestCommand : MonoBehaviour {
             if (int.TryParse(command, out cardId))
             {
                 List<GameData.Card> cardlist = GameData.StaticData.GetCardList();
-                GameData.Card aBox = new GameData.Card(StaticData.GetCard(cardlist, cardId, false));
-                CardManager.INSTANCE.CreateCardToHandpanel(aBox);
+                CardManager.INSTANCE.CreateCardToHandpanel(new GameData.Card(StaticData.GetCard(cardlist, cardId, false)));
             }
         }
         else

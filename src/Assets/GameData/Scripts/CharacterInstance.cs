@@ -270,7 +270,7 @@ namespace GameData
 
         public void SetHealthBarUI()
         {
-            HP_Bar.value = (float)Me.B_CurrentHP / (float)Me.Health;
+            HP_Bar.value = (float)Me.B_CurrentHP / Me.Health;
             HP_Bar.GetComponentInChildren<Text>().text = Me.B_CurrentHP.ToString() + "/" + Me.Health.ToString();
         }
 
@@ -695,7 +695,6 @@ namespace GameData
             if (SkillNum < 0)
             {
                 StartCoroutine(SetModelShake(-1));//位移
-                int num = SkillNum;//数值
                 int colortype;
                 if (Me.Chara_Camp == Chara_Camp.Us)
                 {
@@ -705,7 +704,7 @@ namespace GameData
                 {
                     colortype = 0;
                 }
-                StartCoroutine(SetDamageNumber(num, colortype));
+                StartCoroutine(SetDamageNumber(SkillNum, colortype));
             }
             else
             {

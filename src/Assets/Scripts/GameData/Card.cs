@@ -557,7 +557,7 @@ namespace GameData
                 if (Character.TryGetAttribute(AttributeText[i].Groups[1].Value, out attributeType))
                 {
                     int specific_number = BattleRules.GetNumber(Self, attributeType, number);
-                    Card card = (Self).GetTiggerCard(12308);
+                    Card card = Self.GetTiggerCard(12308);
                     if (card != null)
                     {
                         if (theCard.Card_Type == Card.CardType.防 || (card.bUpdated && theCard.Card_Type == Card.CardType.攻))
